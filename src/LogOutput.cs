@@ -52,6 +52,7 @@ namespace eddyRemoApp1
             { }
 
             _thread = new System.Threading.Thread(log_thread);
+            _thread.IsBackground = true;
             _thread.Start();
 
 

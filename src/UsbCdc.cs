@@ -45,8 +45,11 @@ namespace eddyRemoApp1 {
         public void Disconnect() {
             try {
                 // Pending input is discarded before closing, and counters are reset only after the
-                // receive thread is stopped.
+                // receive thread is stopped. A port that is gone can't discard; it is still closed.
                 SPort.DiscardInBuffer();
+            } catch {
+            }
+            try {
                 SPort.Close();
                 Thread.Sleep(post_openclose_msec);
                 recvThread.Abort();
@@ -74,7 +77,6 @@ namespace eddyRemoApp1 {
 
             SPort.ReadBufferSize = buflen;
             SPort.WriteBufferSize = buflen;
-            SPort.ReceivedBytesThreshold = recv_event_bytenum;
 
             try {
                 SPort.Open();

@@ -892,7 +892,7 @@ namespace eddyRemoApp1
         }
 
         /// <summary>
-        /// Picks the sorted record type. A non-empty field at index recbuf_t.vbat gives attach (1).
+        /// Picks the sorted record type. A non-empty field at index record_t.vbat gives attach (1).
         /// Otherwise the info_type value plus 2 is used, so start 0 becomes auto_start 2 and emg 6
         /// becomes emg 8. is_ok stays false when neither field is usable, and the record is then
         /// skipped.
@@ -900,7 +900,7 @@ namespace eddyRemoApp1
         private String Sort_get_rectype(ref RecordBuf_t mid, ref bool is_ok)
         {
             String ret = "";
-            if ((mid.datastr[(int)recbuf_t.vbat] != null) && (mid.datastr[(int)recbuf_t.vbat].Length > 0))
+            if ((mid.datastr[(int)record_t.vbat] != null) && (mid.datastr[(int)record_t.vbat].Length > 0))
             {
                 ret = ((int)log_dtype_sort_t.attach).ToString();
                 is_ok = true;
@@ -969,8 +969,8 @@ namespace eddyRemoApp1
         /// <summary>
         /// Merges window entries 0..bufindex_now-1 field by field. A later non-empty string
         /// overwrites an earlier one. The entry at bufindex_now is the day word that closed the
-        /// group, so it is left out. Both branches give the same count, so the entry at
-        /// bufindex_now is also left out on end.
+        /// group, so it is left out. On end, the entry at bufindex_now is the log's last word,
+        /// which belongs to the group being closed, so it is merged too.
         /// </summary>
         private void Sort_SetMidBuffer(ref RecordBuf_t mid,bool end,int bufindex_now,ref RecordBuf_t[] tempbuf)
         {
@@ -983,7 +983,7 @@ namespace eddyRemoApp1
             }
             else
             {
-                loop_num = bufindex_now;
+                loop_num = bufindex_now + 1;
             }
             for (i = 0; i < loop_num; i++)
             {
