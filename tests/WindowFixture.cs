@@ -86,9 +86,15 @@ namespace eddyRemoApp1.Tests
 
         public void Dispose()
         {
-            Ui(() => Form.Close());
-            Assert.True(ui.Join(10000), "Program.Main did not return after the window closed");
-            StopUnit();
+            try
+            {
+                Ui(() => Form.Close());
+                Assert.True(ui.Join(10000), "Program.Main did not return after the window closed");
+            }
+            finally
+            {
+                StopUnit();
+            }
         }
     }
 

@@ -18,6 +18,7 @@ using Mono.Unix.Native;
 class RemoteUnit
 {
     const int words_per_packet = 16;
+    static readonly byte[] requests = { 0xC0, 0xC1, 0xC2, 0xF0, 0xF1, 0xE0, 0xE1 };
     static FileStream port;
     static List<byte[]> logPackets = new List<byte[]>();
     static int badPacket = -1;
@@ -120,47 +121,48 @@ class RemoteUnit
         Send(Packet(pk[0], new byte[] { (byte)(ok ? 1 : 0) }));
     }
 
+    /// <summary>
+    /// Answers the program's requests until the pty goes away.
+    /// </summary>
     static void Serve()
     {
         int current = 0;
-        while (true)
+        try
         {
-            int header;
-            try
+            while (true)
             {
-                header = port.ReadByte();
+                int header = port.ReadByte();
+                if (header < 0)
+                {
+                    Thread.Sleep(10);
+                    continue;
+                }
+                if (Array.IndexOf(requests, (byte)header) < 0)
+                {
+                    continue;
+                }
+                byte[] pk = new byte[port.ReadByte() + 3];
+                pk[0] = (byte)header;
+                pk[1] = (byte)(pk.Length - 3);
+                for (int got = 2; got < pk.Length; )
+                {
+                    got += port.Read(pk, got, pk.Length - got);
+                }
+                Console.WriteLine("request " + header.ToString("X2"));
+                switch (header)
+                {
+                    case 0xC0: current = 0; SendLog(current); break;
+                    case 0xC1: if (current < logPackets.Count - 1) { current++; SendLog(current); } break;
+                    case 0xC2: SendLog(current); break;
+                    case 0xF0: Send(Packet(0xF0, setting)); break;
+                    case 0xF1: Write(pk, setting); break;
+                    case 0xE0: Send(Packet(0xE0, setup)); break;
+                    case 0xE1: Write(pk, setup); break;
+                }
             }
-            catch (IOException)
-            {
-                return;
-            }
-            if (header < 0)
-            {
-                Thread.Sleep(10);
-                continue;
-            }
-            if (header != 0xC0 && header != 0xC1 && header != 0xC2 && (header & 0xEE) != 0xE0)
-            {
-                continue;
-            }
-            byte[] pk = new byte[port.ReadByte() + 3];
-            pk[0] = (byte)header;
-            pk[1] = (byte)(pk.Length - 3);
-            for (int got = 2; got < pk.Length; )
-            {
-                got += port.Read(pk, got, pk.Length - got);
-            }
-            Console.WriteLine("request " + header.ToString("X2"));
-            switch (header)
-            {
-                case 0xC0: current = 0; SendLog(current); break;
-                case 0xC1: if (current < logPackets.Count - 1) { current++; SendLog(current); } break;
-                case 0xC2: SendLog(current); break;
-                case 0xF0: Send(Packet(0xF0, setting)); break;
-                case 0xF1: Write(pk, setting); break;
-                case 0xE0: Send(Packet(0xE0, setup)); break;
-                case 0xE1: Write(pk, setup); break;
-            }
+        }
+        catch (IOException)
+        {
         }
     }
 }
