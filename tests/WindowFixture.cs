@@ -9,8 +9,9 @@ using Xunit;
 namespace eddyRemoApp1.Tests
 {
     /// <summary>
-    /// Starts the unit stand-in on COM8 with the sample log (its first log packet sent once with a
-    /// wrong check byte), and the program as Program.Main builds it, on a thread of its own.
+    /// Starts the unit stand-in on COM8 with the sample log (its last log packet, one word long,
+    /// sent once with a wrong check byte), and the program as Program.Main builds it, on a thread
+    /// of its own.
     /// </summary>
     public sealed class WindowFixture : IDisposable
     {
@@ -35,7 +36,7 @@ namespace eddyRemoApp1.Tests
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             unit = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "RemoteUnit.exe") + "\" " + Com + " \""
-                + Path.Combine(dir, "sample_log.txt") + "\" --bad 0") { UseShellExecute = false });
+                + Path.Combine(dir, "sample_log.txt") + "\" --bad 1") { UseShellExecute = false });
             Assert.True(Wait(() => File.Exists(Com + ".unit"), 10000), "unit stand-in did not start");
         }
 

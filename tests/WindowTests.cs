@@ -80,12 +80,16 @@ namespace eddyRemoApp1.Tests
             Assert.Matches(@"/\d{8}_\d{6}_eddy_log\.csv$", csv);
             Assert.Equal(new[] {
                 "項目値,年月日,時分秒,GPS緯度,GPS経度,幹径(cm),高さ(m),バッテリ電圧(V),エラーコード,動作情報",
-                "1,2026/5/12,9:30:15,35°41.1200N,139°45.3300E,25.3,,12.5,,,",
+                "1,2026/5/12,9:30:15,,,25.3,,12.5,,,",
                 "2,2026/5/12,9:31:2,35°41.1201N,139°45.3302E,25.3,1.500,,,,",
                 "3,2026/5/12,9:33:40,,,18.0,-0.500,,,,",
                 "1,2026/5/12,9:35:5,,,,,11.9,24,,",
                 "1,2026/5/12,9:40:0,,,,,12,,3,",
                 "" }, File.ReadAllLines(csv));
+
+            // The unit still answers after the download.
+            w.Ui(() => f.button_setting_read.PerformClick());
+            Assert.True(w.WaitUi(() => f.label_status.Text == "通信設定を読み込みました"), Status());
         }
 
         [Fact]

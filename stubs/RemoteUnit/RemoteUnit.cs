@@ -19,7 +19,9 @@ class RemoteUnit
 {
     const int words_per_packet = 16;
     static readonly byte[] requests = { 0xC0, 0xC1, 0xC2, 0xF0, 0xF1, 0xE0, 0xE1 };
-    static FileStream port;
+    // Requests are read through port and answers written through portOut: under Mono one stream
+    // for both keeps the bytes it read in its buffer and sends them again before a short answer.
+    static FileStream port, portOut;
     static List<byte[]> logPackets = new List<byte[]>();
     static int badPacket = -1;
     static byte[] setting = new byte[12];
@@ -59,7 +61,8 @@ class RemoteUnit
         {
             Thread.Sleep(100);
         }
-        port = new FileStream(unitLink, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+        port = new FileStream(unitLink, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+        portOut = new FileStream(unitLink, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
         new Thread(Serve) { IsBackground = true }.Start();
         Console.WriteLine("unit on " + com + ": " + words.Count + " log words in " + logPackets.Count + " packets");
 
@@ -93,8 +96,8 @@ class RemoteUnit
 
     static void Send(byte[] pk)
     {
-        port.Write(pk, 0, pk.Length);
-        port.Flush();
+        portOut.Write(pk, 0, pk.Length);
+        portOut.Flush();
     }
 
     static void SendLog(int index)
