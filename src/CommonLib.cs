@@ -89,10 +89,14 @@ namespace eddyRemoApp1 {
             return ret;
         }
 
+        /// <summary>
+        /// Bit 6 of the last byte is the sign. The cast through Int32 carries it into the upper
+        /// 32 bits as well, so a negative value comes back negative.
+        /// </summary>
         public Int64 SCOM_21BIT2DATA(byte[] buf, UInt32 pos) {
             Int64 ret = (Int64)((buf[pos] & 0x7f) | ((buf[pos + 1] & 0x7f) << 7) | (((buf[pos + 2] & 0x7f)) << (7 + 7)));
             if (0 != (buf[pos + 2] & 0x40)) {
-                ret = (Int64)(ret | (0xFFE00000));
+                ret = (Int32)(ret | (0xFFE00000));
             }
             return ret;
         }
@@ -100,7 +104,7 @@ namespace eddyRemoApp1 {
         public Int64 SCOM_28BIT2DATA(byte[] buf, UInt32 pos) {
             Int64 ret = (Int64)((buf[pos] & 0x7f) | ((buf[pos + 1] & 0x7f) << 7) | (((buf[pos + 2] & 0x7f)) << (7 + 7)) | (((buf[pos + 3] & 0x7f)) << (7 + 7 + 7)));
             if (0 != (buf[pos + 3] & 0x40)) {
-                ret = (Int64)(ret | (0xF0000000));
+                ret = (Int32)(ret | (0xF0000000));
             }
             return ret;
         }
@@ -135,7 +139,7 @@ namespace eddyRemoApp1 {
 
         public Int64 SCOM_21BIT2DATA_pos(byte[] buf, ref UInt32 pos) {
             Int64 ret = SCOM_21BIT2DATA(buf, pos);
-            pos += 4;
+            pos += 3;
             return ret;
         }
 

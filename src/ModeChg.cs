@@ -23,6 +23,7 @@ namespace eddyRemoApp1
                 StreamReader sr = new StreamReader(path);
 
                 string file = sr.ReadLine();
+                sr.Close();
                 if (file == content)
                 {
                     mode_Maker = true;

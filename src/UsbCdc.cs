@@ -45,14 +45,20 @@ namespace eddyRemoApp1 {
         public void Disconnect() {
             try {
                 // Pending input is discarded before closing, and counters are reset only after the
-                // receive thread is stopped. A port that is gone can't discard; it is still closed.
+                // receive thread is stopped. A port that is gone can't discard or may fail to close;
+                // the receive thread is still stopped and the port disposed.
                 SPort.DiscardInBuffer();
             } catch {
             }
             try {
                 SPort.Close();
+            } catch {
+            }
+            try {
                 Thread.Sleep(post_openclose_msec);
-                recvThread.Abort();
+                if (recvThread != null) {
+                    recvThread.Abort();
+                }
                 Reset();
                 SPort.Dispose();
             } catch {
@@ -262,21 +268,20 @@ namespace eddyRemoApp1 {
                     int read_size = SPort.BytesToRead;
 
                     if (read_size > 0) {
-                        byte[] buf = new byte[buflen];
+                        byte[] buf = new byte[read_size];
                         int r_len = read_size;
                         int block = 0;
                         int offset = 0;
 
                         while (r_len > 0) {
-                            // Each call asks for read_size bytes at the current offset, so the
-                            // loop relies on the first call returning everything that was reported
-                            // available.
-                            block = SPort.Read(buf, offset, read_size);
+                            // Each call asks for the bytes still missing at the current offset,
+                            // so a partial read is completed by the next call.
+                            block = SPort.Read(buf, offset, r_len);
                             r_len -= block;
                             offset += block;
                         }
-                        // Only read_size bytes are passed on, although buf holds buflen bytes.
                         ReadCheck(ref buf, read_size);
+                        readbyte += read_size;
                     } else {
                         break;
                     }

@@ -133,6 +133,18 @@ namespace eddyRemoApp1.Tests
         }
 
         [Fact]
+        public void SignedSevenBitGroupsComeBackNegative()
+        {
+            CommonLib lib = new CommonLib();
+            // -2 in three 7-bit groups, then 5 in two, read one after the other.
+            byte[] buf = { 0x7E, 0x7F, 0x7F, 0x05, 0x00 };
+            uint pos = 0;
+            Assert.Equal(-2, lib.SCOM_21BIT2DATA_pos(buf, ref pos));
+            Assert.Equal(5, lib.UCOM_14BIT2DATA_pos(buf, ref pos));
+            Assert.Equal(-1, lib.SCOM_28BIT2DATA(new byte[] { 0x7F, 0x7F, 0x7F, 0x7F }, 0));
+        }
+
+        [Fact]
         public void SumsTakePositionFieldsAsTwoHalves()
         {
             SetupFormat setup = new SetupFormat();

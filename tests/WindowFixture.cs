@@ -91,6 +91,8 @@ namespace eddyRemoApp1.Tests
             {
                 Ui(() => Form.Close());
                 Assert.True(ui.Join(10000), "Program.Main did not return after the window closed");
+                Thread writer = (Thread)typeof(LogOutput).GetField("_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form.logout);
+                Assert.True(writer.IsBackground, "the log writer's thread would keep the program running after the window closed");
             }
             finally
             {

@@ -168,6 +168,8 @@ namespace eddyRemoApp1.Tests
         {
             // PRS_POS_UPR (34) and WHL_POS_LOR (58) go as 3-byte fields and may be negative.
             Func<int, int> value = i => i == 34 || i == 58 ? -1000 * i : 7 * i + 1;
+            // Each row's comment and unit describe its own key.
+            Assert.Equal(new object[] { "PRS_DUTYMAX", "押付Duty上限", "0.1%" }, w.Ui(() => new[] { 0, 1, 3 }.Select(c => f.dataGridView_setup.Rows[20].Cells[c].Value).ToArray()));
             FillGrid(value);
             w.Handler("button_setup_write_Click");
             Assert.True(w.WaitUi(() => f.label_status.Text == "設定パラメータの書込が受理されました"), Status());
