@@ -1287,7 +1287,7 @@ namespace eddyRemoApp1
                     break;
                 case (int)recv_pkt_t.packet_setting_response:
                     setting_response_flg = true;
-                    if (recvbuf[2] == 1)
+                    if (recvbuf[setting_response_result_pos] == setting_response_result_ok)
                     {
                         setting_response_result = true;
                     }
@@ -1299,22 +1299,22 @@ namespace eddyRemoApp1
                 case (int)recv_pkt_t.packet_setting_read:
                     // Serial number is little-endian in bytes 2-3, and the BCD PIN is in bytes
                     // 4-5. MAC bytes 6-13 are stored in received order.
-                    setting_read.serno = ((int)recvbuf[2] & (0xff))+((int)(recvbuf[3]) << 8);
-                    ushort pincode_com = (ushort)(((int)recvbuf[4] & (0xff))+((int)(recvbuf[5]) << 8));
-                    setting_read.pincode =(int)( get_pincode(pincode_com));
-                    setting_read.mac0 = (byte)recvbuf[6];
-                    setting_read.mac1 = (byte)recvbuf[7];
-                    setting_read.mac2 = (byte)recvbuf[8];
-                    setting_read.mac3 = (byte)recvbuf[9];
-                    setting_read.mac4 = (byte)recvbuf[10];
-                    setting_read.mac5 = (byte)recvbuf[11];
-                    setting_read.mac6 = (byte)recvbuf[12];
-                    setting_read.mac7 = (byte)recvbuf[13];
+                    setting_read.serno = (recvbuf[setting_read_serno_pos] & (0xff))+(recvbuf[setting_read_serno_pos + 1] << 8);
+                    ushort pincode_com = (ushort)((recvbuf[setting_read_pincode_pos] & (0xff))+(recvbuf[setting_read_pincode_pos + 1] << 8));
+                    setting_read.pincode = get_pincode(pincode_com);
+                    setting_read.mac0 = recvbuf[setting_read_macaddr_pos];
+                    setting_read.mac1 = recvbuf[setting_read_macaddr_pos + 1];
+                    setting_read.mac2 = recvbuf[setting_read_macaddr_pos + 2];
+                    setting_read.mac3 = recvbuf[setting_read_macaddr_pos + 3];
+                    setting_read.mac4 = recvbuf[setting_read_macaddr_pos + 4];
+                    setting_read.mac5 = recvbuf[setting_read_macaddr_pos + 5];
+                    setting_read.mac6 = recvbuf[setting_read_macaddr_pos + 6];
+                    setting_read.mac7 = recvbuf[setting_read_macaddr_pos + 7];
                     setting_read_compflg = true;
                     break;
                 case (int)recv_pkt_t.setup_writecomp:
                     setup_response_flg = true;
-                    if (recvbuf[2] == 1)
+                    if (recvbuf[setup_response_result_pos] == setup_response_result_ok)
                     {
                         setup_response_result = true;
                     }
@@ -1340,8 +1340,7 @@ namespace eddyRemoApp1
         /// </summary>
         private void SetSetupReadVal(byte[] buf)
         {
-            UInt32 work_num = 0;
-            work_num = 2;
+            UInt32 work_num = datatop_pos;
             gSetupF.setupp.work_time = gCommonLib.get_uint(buf, ref work_num);
             gSetupF.setupp.auto_end_diam = gCommonLib.get_ushort(buf, ref work_num);
             gSetupF.setupp.auto_height = gCommonLib.get_ushort(buf, ref work_num);
@@ -1425,32 +1424,32 @@ namespace eddyRemoApp1
        public int make_send_logretrycom(ref byte[] buf)
         {
             buf[0] = header_pc2remo_logretry;
-            buf[1] = 0x00;
+            buf[1] = logreq_dsize;
             byte tmp = checksum(buf, 2);
             buf[2] = byte_invert(tmp);
 
-            return 3;
+            return logreq_com_len;
         }
 
 
        public int make_send_logreqcom(ref byte[] buf)
         {
             buf[0] = header_pc2remo_logreq;
-            buf[1] = 0x00;
+            buf[1] = logreq_dsize;
             byte tmp = checksum(buf, 2);
             buf[2] = byte_invert(tmp);
 
-            return 3;
+            return logreq_com_len;
         }
 
        public int make_send_logcontinuecom(ref byte[] buf)
         {
             buf[0] = header_pc2remo_logcontinue;
-            buf[1] = 0x00;
+            buf[1] = logreq_dsize;
             byte tmp = checksum(buf, 2);
             buf[2] = byte_invert(tmp);
 
-            return 3;
+            return logreq_com_len;
         }
 
        /// <summary>
@@ -1461,7 +1460,7 @@ namespace eddyRemoApp1
        public int make_send_setting(ref byte[] buf, int serno, int pincode, UInt64 macaddr)
         {
             buf[0] = header_pc2remo_setting;
-            buf[1] = 0x0c;
+            buf[1] = datanum_pc2remo_setting;
 
             buf[2] = (byte)(serno & 0xff);
             buf[3] = (byte)(serno >> 8);
@@ -1483,17 +1482,17 @@ namespace eddyRemoApp1
             tmp = checksum(buf, 14);
             buf[14] = byte_invert(tmp);
 
-            return 15;
+            return setting_comlen;
         }
 
        public int make_send_setting_read(ref byte[] buf)
         {
             buf[0] = header_pc2remo_setting_read;
-            buf[1] = 0x00;
+            buf[1] = datanum_pc2remo_setting_read;
             byte tmp = checksum(buf, 2);
             buf[2] = byte_invert(tmp);
 
-            return 3;
+            return setting_read_comlen;
         }
 
         /// <summary>
@@ -1504,14 +1503,14 @@ namespace eddyRemoApp1
         public int make_send_setup_write(ref byte[] buf)
         {
             buf[0] = header_pc2remo_setup_send;
-            buf[1] = 0x9c;
+            buf[1] = datanum_pc2remo_setup_send;
 
             // Runs before serialization because sum_adj and sum_all, which are written last, must
             // reflect the current values.
             gSetupF.CalcSums(ref gSetupF.setupp);
 
             byte tmp;
-            UInt32 work_num = 2;
+            UInt32 work_num = datatop_pos;
             gCommonLib.set_buf_4byte((int)gSetupF.setupp.work_time, ref buf, ref work_num);
             gCommonLib.set_buf_2byte_short((short)gSetupF.setupp.auto_end_diam, ref buf, ref work_num);
             gCommonLib.set_buf_2byte_short((short)gSetupF.setupp.auto_height, ref buf, ref work_num);
@@ -1597,11 +1596,11 @@ namespace eddyRemoApp1
         public int make_send_setup_read(ref byte[] buf)
         {
             buf[0] = header_pc2remo_setup_req;
-            buf[1] = 0x00;
+            buf[1] = datanum_pc2remo_setup_req;
             byte tmp = checksum(buf, 2);
             buf[2] = byte_invert(tmp);
 
-            return 3;
+            return setup_read_comlen;
         }
     }
 }
