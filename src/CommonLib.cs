@@ -35,13 +35,13 @@ namespace eddyRemoApp1 {
         }
 
         public UInt16 get_ushort(byte[] buf, ref UInt32 pos) {
-            UInt16 ret = (UInt16)((((UInt16)(buf[pos + 1])) << 8) + ((UInt16)(buf[pos])));
+            UInt16 ret = (UInt16)((buf[pos + 1] << 8) + buf[pos]);
             pos += 2;
             return ret;
         }
 
         public Int16 get_short(byte[] buf, ref UInt32 pos) {
-            Int16 ret = (Int16)((((Int16)(buf[pos + 1])) << 8) + ((Int16)(buf[pos])));
+            Int16 ret = (Int16)((buf[pos + 1] << 8) + buf[pos]);
             pos += 2;
             return ret;
         }

@@ -417,8 +417,6 @@ namespace eddyRemoApp1
 
         ~Com_command()
         {
-            bool junk;
-            junk = false;
         }
 
         /// <summary>
@@ -654,7 +652,7 @@ namespace eddyRemoApp1
             sum = 0;
             for (i = 0; i < len; i++)
             {
-                sum += (int)buf[i];
+                sum += buf[i];
             }
 
             byte ret = (byte)(sum & 0xff);
@@ -672,11 +670,11 @@ namespace eddyRemoApp1
             double val;
             if(height<height_minus_thre)
             {
-                val = (double)height;
+                val = height;
             }
             else
             {
-                val = (double)(height - height_minus_refval);
+                val = height - height_minus_refval;
             }
             val /= height_mm_to_m_div;
             string val_str = val.ToString("F3");
@@ -694,7 +692,7 @@ namespace eddyRemoApp1
         /// </summary>
         private String Convert_diam_toString(int diam)
         {
-            double val = (double)(diam);
+            double val = diam;
             val /= diam_mm_to_cm_div;
             String val_str = val.ToString("F1");
             return val_str;
@@ -763,7 +761,7 @@ namespace eddyRemoApp1
         {
             for (int j = 0; j < data_buf.Length; j++)
             {
-                for (int k = 0; k < (int)data_per_onerecord_maxlen; k++)
+                for (int k = 0; k < data_per_onerecord_maxlen; k++)
                 {
                     data_buf[j].data[k] = 0;
                 }
@@ -1149,7 +1147,7 @@ namespace eddyRemoApp1
                     break;
                 case (int)log_datatype_t.err_code:
 
-                    get_errcode(recvbuf, pos, ref data_buf[data_index].data[(int)Com_command.data_err_code_t.vbat], ref data_buf[data_index].data[(int)Com_command.data_err_code_t.errcode]);
+                    get_errcode(recvbuf, pos, ref data_buf[data_index].data[(int)data_err_code_t.vbat], ref data_buf[data_index].data[(int)data_err_code_t.errcode]);
                     data_buf[data_index].data_pnum = (int)data_err_code_t.data_num;
                     data_buf[data_index].data_type = datatype;
                     break;
@@ -1180,9 +1178,9 @@ namespace eddyRemoApp1
 
                     break;
                 case (int)log_datatype_t.time:
-                    record_buf[record_index].datastr[(int)record_t.hour] = data_buf[data_index].data[(int)Com_command.data_time_t.hour].ToString();
-                    record_buf[record_index].datastr[(int)record_t.minute] = data_buf[data_index].data[(int)Com_command.data_time_t.minute].ToString();
-                    record_buf[record_index].datastr[(int)record_t.second] = data_buf[data_index].data[(int)Com_command.data_time_t.second].ToString();
+                    record_buf[record_index].datastr[(int)record_t.hour] = data_buf[data_index].data[(int)data_time_t.hour].ToString();
+                    record_buf[record_index].datastr[(int)record_t.minute] = data_buf[data_index].data[(int)data_time_t.minute].ToString();
+                    record_buf[record_index].datastr[(int)record_t.second] = data_buf[data_index].data[(int)data_time_t.second].ToString();
                     num = (int)log_datatype_t.time;
                     record_buf[record_index].datastr[(int)recbuf_t.infonum] = num.ToString();
                     break;
@@ -1198,28 +1196,28 @@ namespace eddyRemoApp1
 
                     break;
                 case (int)log_datatype_t.attach:
-                    record_buf[record_index].datastr[(int)record_t.diam] = Convert_diam_toString(data_buf[data_index].data[(int)Com_command.data_attach_info_t.diameter]);
-                    record_buf[record_index].datastr[(int)record_t.vbat] = Convert_volt_toString(data_buf[data_index].data[(int)Com_command.data_attach_info_t.vbat]);
+                    record_buf[record_index].datastr[(int)record_t.diam] = Convert_diam_toString(data_buf[data_index].data[(int)data_attach_info_t.diameter]);
+                    record_buf[record_index].datastr[(int)record_t.vbat] = Convert_volt_toString(data_buf[data_index].data[(int)data_attach_info_t.vbat]);
                     num = (int)log_datatype_t.attach;
                     record_buf[record_index].datastr[(int)recbuf_t.infonum] = num.ToString();
                     break;
                 case (int)log_datatype_t.tree:
-                    record_buf[record_index].datastr[(int)record_t.info_type] = Convert_toString_general(data_buf[data_index].data[(int)Com_command.data_tree_info_t.infotype]);
-                    record_buf[record_index].datastr[(int)record_t.diam] = Convert_diam_toString(data_buf[data_index].data[(int)Com_command.data_tree_info_t.diameter]);
-                    record_buf[record_index].datastr[(int)record_t.height] = Convert_height_toString(data_buf[data_index].data[(int)Com_command.data_tree_info_t.height]);
+                    record_buf[record_index].datastr[(int)record_t.info_type] = Convert_toString_general(data_buf[data_index].data[(int)data_tree_info_t.infotype]);
+                    record_buf[record_index].datastr[(int)record_t.diam] = Convert_diam_toString(data_buf[data_index].data[(int)data_tree_info_t.diameter]);
+                    record_buf[record_index].datastr[(int)record_t.height] = Convert_height_toString(data_buf[data_index].data[(int)data_tree_info_t.height]);
                     num = (int)log_datatype_t.tree;
                     record_buf[record_index].datastr[(int)recbuf_t.infonum] = num.ToString();
                     break;
                 case (int)log_datatype_t.err_code:
-                    record_buf[record_index].datastr[(int)record_t.errcode] = Convert_errcode_toString(data_buf[data_index].data[(int)Com_command.data_err_code_t.errcode]);
-                    record_buf[record_index].datastr[(int)record_t.vbat] = Convert_volt_toString(data_buf[data_index].data[(int)Com_command.data_err_code_t.vbat]);
+                    record_buf[record_index].datastr[(int)record_t.errcode] = Convert_errcode_toString(data_buf[data_index].data[(int)data_err_code_t.errcode]);
+                    record_buf[record_index].datastr[(int)record_t.vbat] = Convert_volt_toString(data_buf[data_index].data[(int)data_err_code_t.vbat]);
                     num = (int)log_datatype_t.err_code;
                     record_buf[record_index].datastr[(int)recbuf_t.infonum] = num.ToString();
                     break;
                 case (int)log_datatype_t.doinfo:
-                    record_buf[record_index].datastr[(int)record_t.info_type] = Convert_toString_general(data_buf[data_index].data[(int)Com_command.data_doinfo_t.info_type]);
-                    record_buf[record_index].datastr[(int)record_t.doinfo] = Convert_errcode_toString(data_buf[data_index].data[(int)Com_command.data_doinfo_t.doinfo]);
-                    record_buf[record_index].datastr[(int)record_t.vbat] = Convert_volt_toString(data_buf[data_index].data[(int)Com_command.data_doinfo_t.vbat]);
+                    record_buf[record_index].datastr[(int)record_t.info_type] = Convert_toString_general(data_buf[data_index].data[(int)data_doinfo_t.info_type]);
+                    record_buf[record_index].datastr[(int)record_t.doinfo] = Convert_errcode_toString(data_buf[data_index].data[(int)data_doinfo_t.doinfo]);
+                    record_buf[record_index].datastr[(int)record_t.vbat] = Convert_volt_toString(data_buf[data_index].data[(int)data_doinfo_t.vbat]);
                     num = (int)log_datatype_t.doinfo;
                     record_buf[record_index].datastr[(int)recbuf_t.infonum] = num.ToString();
 
