@@ -64,12 +64,11 @@ namespace eddyRemoApp1
         };
 
         /// <summary>
-        /// Length 45 equals ERR_CODE_MAX, so valid indexes run 0 to 44 and MAX itself has no slot.
-        /// A new enum member needs a larger array, or its assignment in the constructor throws
-        /// IndexOutOfRangeException. Callers indexing with a raw code of 45 or more get the same
-        /// exception.
+        /// One slot per code below ERR_CODE_MAX (45), so valid indexes run 0 to 44 and MAX itself
+        /// has no slot. Callers indexing with a raw code of 45 or more get an
+        /// IndexOutOfRangeException.
         /// </summary>
-        public string[] ErrName = new string[45];
+        public string[] ErrName = new string[(int)ErrCodeIndex.ERR_CODE_MAX];
 
         /// <summary>
         /// Fills one Japanese description per code from 0 to 44. Any slot left unassigned stays
