@@ -273,12 +273,9 @@ namespace eddyRemoApp1 {
         /// </summary>
         public bool ReadSetup(string fname)
         {
-            int size = 256;
-            StringBuilder RetStr = new StringBuilder(size);
-            // SpecialFolder.Personal is the Documents folder, despite the variable name.
-            string localAppData = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string documents = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             // fname is joined with a backslash, so it is taken as relative to Documents.
-            string path = localAppData + "\\" + fname;
+            string path = documents + "\\" + fname;
 
             // Checks the file first because GetPrivateProfileInt never reports a missing file. It
             // would just return the default for every key.
@@ -323,8 +320,8 @@ namespace eddyRemoApp1 {
                 now.Minute.ToString("00") +
                 now.Second.ToString("00") + "_";
 
-            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string path = localAppData + "\\" + nowstr + fname;
+            string documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            string path = documents + "\\" + nowstr + fname;
 
             // Shift_JIS is the encoding the profile API expects for a non-Unicode INI file. The
             // keys are ASCII either way.
