@@ -143,8 +143,6 @@ namespace eddyRemoApp1 {
         }
 
         public string[] Usb_Port_Check() {
-            System.Management.ManagementClass mcPnPDevTest = new System.Management.ManagementClass("Win32_SerialPort");
-            ManagementObjectCollection moc = mcPnPDevTest.GetInstances();
             string[] comm_list = GetDeviceNames();
             return comm_list;
         }
